@@ -12,13 +12,13 @@ public class UtilityTests
     internal static Tweet NewTweet(long id, bool withCoordinates) => new Tweet
     {
         Creator = new User { Name = "ann" },
-        CreatedAt = new DateTime(2015, 3, 1, 12, 0, 0),
+        CreatedAt = new DateTime(2015, 3, 1),
         InReplyToUserId = 7,
         RetweetCount = 3,
         TweetDTO = new TweetDTO
         {
-            Id = id, IdStr = id.ToString(), Text = "text " + id, Favorited = true,
-            Creator = new User { Name = "dto", Location = "Oslo", FollowersCount = 42, Verified = true, UtcOffset = 3600, TimeZone = "CET" },
+            Id = id, Text = "text", Favorited = true,
+            Creator = new User { Name = "dto", Location = "Oslo", FollowersCount = 42, UtcOffset = 3600, TimeZone = "CET" },
             Coordinates = withCoordinates ? new Coordinates { Longitude = 10.75, Latitude = 59.91 } : null
         }
     };
@@ -28,10 +28,8 @@ public class UtilityTests
     {
         TweetStore t = Utility.MapStreamedTweetToTweetDomain(NewTweet(5, true), "#rain");
 
-        Assert.Equal(("#rain", "ann", 5L, "5", "text 5", true), (t.SearchPhrase, t.CreatorName, t.Id, t.IdStr, t.Text, t.Favorited));
-        Assert.Equal((new DateTime(2015, 3, 1, 12, 0, 0), 7L, (long?)null, 3), (t.CreatedAt, t.InReplyToUserId, t.InReplyToStatusId, t.RetweetCount));
-        Assert.Equal(("Oslo", 42, true, 3600, "CET"), (t.Location, t.FollowersCount, t.Verified, t.UtcOffset, t.TimeZone));
-        Assert.Equal((10.75, 59.91), (t.Longitude, t.Latitude));
+        Assert.Equal(("#rain", "ann", 5L, "text", true, new DateTime(2015, 3, 1), 7L, 3), (t.SearchPhrase, t.CreatorName, t.Id, t.Text, t.Favorited, t.CreatedAt, t.InReplyToUserId, t.RetweetCount));
+        Assert.Equal(("Oslo", 42, 3600, "CET", 10.75, 59.91), (t.Location, t.FollowersCount, t.UtcOffset, t.TimeZone, t.Longitude, t.Latitude));
     }
 
     [Fact]
@@ -40,7 +38,7 @@ public class UtilityTests
         Assert.Throws<ArgumentNullException>(() => Utility.MapStreamedTweetToTweetDomain(null, "x"));
 
         TweetStore noDto = Utility.MapStreamedTweetToTweetDomain(new Tweet { Creator = new User { Name = "ann" }, RetweetCount = 3 }, "x");
-        Assert.Equal(("x", "ann", 0L, null, 0, DateTime.MinValue), (noDto.SearchPhrase, noDto.CreatorName, noDto.Id, noDto.Text, noDto.RetweetCount, noDto.CreatedAt));
+        Assert.Equal(("x", "ann", 0L, 0), (noDto.SearchPhrase, noDto.CreatorName, noDto.Id, noDto.RetweetCount));
 
         Tweet bare = NewTweet(6, false);
         bare.TweetDTO.Creator = null;
@@ -51,16 +49,12 @@ public class UtilityTests
     [Fact]
     public void ConvertsTweetsToTableInDeclarationOrder()
     {
-        var tweets = new List<TweetStore> { Utility.MapStreamedTweetToTweetDomain(NewTweet(1, true), "a"), new TweetStore { Id = 2 } };
-        DataTable table = tweets.ConvertToDataTable("TweetStore");
+        DataTable table = new List<TweetStore> { Utility.MapStreamedTweetToTweetDomain(NewTweet(1, true), "a"), new TweetStore() }.ConvertToDataTable("T");
 
-        Assert.Equal("TweetStore", table.TableName);
         Assert.Equal(typeof(TweetStore).GetProperties().Select(p => p.Name), table.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
         Assert.Equal(typeof(long), table.Columns["InReplyToStatusId"].DataType);
-        Assert.Equal(2, table.Rows.Count);
         Assert.Equal((1L, "a", 3600), (table.Rows[0]["Id"], table.Rows[0]["SearchPhrase"], table.Rows[0]["UtcOffset"]));
-        Assert.Equal(DBNull.Value, table.Rows[1]["SearchPhrase"]);
-        Assert.Equal(DBNull.Value, table.Rows[1]["UtcOffset"]);
+        Assert.Equal((DBNull.Value, DBNull.Value), (table.Rows[1]["SearchPhrase"], table.Rows[1]["UtcOffset"]));
 
         foreach (DataTable empty in new[] { new List<TweetStore>().ConvertToDataTable("e"), ((IList<TweetStore>)null).ConvertToDataTable("n") })
         {

@@ -1,89 +1,88 @@
 // Stand-in for the streaming library's TweetinviCore.Interfaces, which no registry here serves:
 // only the members that tweetyzard's Utility reads, as plain settable properties.
-namespace TweetinviCore.Interfaces
+namespace TweetinviCore.Interfaces;
+
+using System;
+
+public interface ITweet
 {
-    using System;
+    User Creator { get; }
+    TweetDTO TweetDTO { get; }
+    DateTime CreatedAt { get; }
+    bool Truncated { get; }
+    long? InReplyToStatusId { get; }
+    string InReplyToStatusIdStr { get; }
+    long? InReplyToUserId { get; }
+    string InReplyToUserIdStr { get; }
+    string InReplyToScreenName { get; }
+    int RetweetCount { get; }
+    bool Retweeted { get; }
+}
 
-    public interface ITweet
-    {
-        User Creator { get; }
-        TweetDTO TweetDTO { get; }
-        DateTime CreatedAt { get; }
-        bool Truncated { get; }
-        long? InReplyToStatusId { get; }
-        string InReplyToStatusIdStr { get; }
-        long? InReplyToUserId { get; }
-        string InReplyToUserIdStr { get; }
-        string InReplyToScreenName { get; }
-        int RetweetCount { get; }
-        bool Retweeted { get; }
-    }
+public class Tweet : ITweet
+{
+    public User Creator { get; set; }
+    public TweetDTO TweetDTO { get; set; }
+    public DateTime CreatedAt { get; set; }
+    public bool Truncated { get; set; }
+    public long? InReplyToStatusId { get; set; }
+    public string InReplyToStatusIdStr { get; set; }
+    public long? InReplyToUserId { get; set; }
+    public string InReplyToUserIdStr { get; set; }
+    public string InReplyToScreenName { get; set; }
+    public int RetweetCount { get; set; }
+    public bool Retweeted { get; set; }
+}
 
-    public class Tweet : ITweet
-    {
-        public User Creator { get; set; }
-        public TweetDTO TweetDTO { get; set; }
-        public DateTime CreatedAt { get; set; }
-        public bool Truncated { get; set; }
-        public long? InReplyToStatusId { get; set; }
-        public string InReplyToStatusIdStr { get; set; }
-        public long? InReplyToUserId { get; set; }
-        public string InReplyToUserIdStr { get; set; }
-        public string InReplyToScreenName { get; set; }
-        public int RetweetCount { get; set; }
-        public bool Retweeted { get; set; }
-    }
+public class TweetDTO
+{
+    public long Id { get; set; }
+    public string IdStr { get; set; }
+    public string Text { get; set; }
+    public bool Favorited { get; set; }
+    public User Creator { get; set; }
+    public Coordinates Coordinates { get; set; }
+}
 
-    public class TweetDTO
-    {
-        public long Id { get; set; }
-        public string IdStr { get; set; }
-        public string Text { get; set; }
-        public bool Favorited { get; set; }
-        public User Creator { get; set; }
-        public Coordinates Coordinates { get; set; }
-    }
+public class User
+{
+    public string Name { get; set; }
+    public string Description { get; set; }
+    public string Location { get; set; }
+    public bool GeoEnabled { get; set; }
+    public string Url { get; set; }
+    public int StatusesCount { get; set; }
+    public int FollowersCount { get; set; }
+    public int FriendsCount { get; set; }
+    public bool Following { get; set; }
+    public bool Protected { get; set; }
+    public bool Verified { get; set; }
+    public bool Notifications { get; set; }
+    public string ProfileImageUrl { get; set; }
+    public string ProfileImageUrlHttps { get; set; }
+    public bool FollowRequestSent { get; set; }
+    public bool DefaultProfile { get; set; }
+    public bool DefaultProfileImage { get; set; }
+    public int FavouritesCount { get; set; }
+    public int ListedCount { get; set; }
+    public string ProfileSidebarFillColor { get; set; }
+    public string ProfileSidebarBorderColor { get; set; }
+    public bool ProfileBackgroundTitle { get; set; }
+    public string ProfileBackgroundColor { get; set; }
+    public string ProfileBackgroundImageUrl { get; set; }
+    public string ProfileBackgroundImageUrlHttps { get; set; }
+    public string ProfileTextColor { get; set; }
+    public string ProfileLinkColor { get; set; }
+    public bool ProfileUseBackgroundImage { get; set; }
+    public bool IsTranslator { get; set; }
+    public bool ShowAllInlineMedia { get; set; }
+    public bool ContributorsEnabled { get; set; }
+    public int? UtcOffset { get; set; }
+    public string TimeZone { get; set; }
+}
 
-    public class User
-    {
-        public string Name { get; set; }
-        public string Description { get; set; }
-        public string Location { get; set; }
-        public bool GeoEnabled { get; set; }
-        public string Url { get; set; }
-        public int StatusesCount { get; set; }
-        public int FollowersCount { get; set; }
-        public int FriendsCount { get; set; }
-        public bool Following { get; set; }
-        public bool Protected { get; set; }
-        public bool Verified { get; set; }
-        public bool Notifications { get; set; }
-        public string ProfileImageUrl { get; set; }
-        public string ProfileImageUrlHttps { get; set; }
-        public bool FollowRequestSent { get; set; }
-        public bool DefaultProfile { get; set; }
-        public bool DefaultProfileImage { get; set; }
-        public int FavouritesCount { get; set; }
-        public int ListedCount { get; set; }
-        public string ProfileSidebarFillColor { get; set; }
-        public string ProfileSidebarBorderColor { get; set; }
-        public bool ProfileBackgroundTitle { get; set; }
-        public string ProfileBackgroundColor { get; set; }
-        public string ProfileBackgroundImageUrl { get; set; }
-        public string ProfileBackgroundImageUrlHttps { get; set; }
-        public string ProfileTextColor { get; set; }
-        public string ProfileLinkColor { get; set; }
-        public bool ProfileUseBackgroundImage { get; set; }
-        public bool IsTranslator { get; set; }
-        public bool ShowAllInlineMedia { get; set; }
-        public bool ContributorsEnabled { get; set; }
-        public int? UtcOffset { get; set; }
-        public string TimeZone { get; set; }
-    }
-
-    public class Coordinates
-    {
-        public double Longitude { get; set; }
-        public double Latitude { get; set; }
-    }
+public class Coordinates
+{
+    public double Longitude { get; set; }
+    public double Latitude { get; set; }
 }
