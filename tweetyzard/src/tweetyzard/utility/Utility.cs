@@ -24,7 +24,6 @@ namespace tweetyzard.utility
                 throw new ArgumentNullException("ITweet is null");
             }
 
-             tweet = new TweetStore();
              tweet.SearchPhrase = searchPhrase;
             // The creator name comes from the tweet's own Creator, which is separate from the
             // TweetDTO creator used for the profile fields below.
