@@ -10,8 +10,6 @@ namespace tweetyzard.dataaccess.DataAccess
         public static bool SqlBulkInsert(string tableName, DataTable dataTable)
         {
             bool functionReturnValue = false;
-
-            string strerror = String.Empty;
             try
             {
                 // A missing DbConnectionString setting makes the indexer return null, so ToString
@@ -31,10 +29,9 @@ namespace tweetyzard.dataaccess.DataAccess
                     functionReturnValue = true;
                 }
             }
-            catch (SqlException ex)
+            catch (SqlException)
             {
                 functionReturnValue = false;
-                strerror = ex.Message;
                 // The rethrow means the method never returns false; a failure always surfaces as
                 // an exception.
                 throw;
